@@ -1,0 +1,31 @@
+using Plugin.Settings;
+using Plugin.Settings.Abstractions;
+
+namespace VKApp.Helpers
+{
+    public static class Settings
+    {
+        private const string SettingsKey = "settings_key";
+        private static readonly string SettingsDefault = string.Empty;
+
+        private static ISettings AppSettings
+        {
+            get
+            {
+                return CrossSettings.Current;
+            }
+        }
+
+        public static string GeneralSettings
+        {
+            get
+            {
+                return AppSettings.GetValueOrDefault(SettingsKey, SettingsDefault);
+            }
+            set
+            {
+                AppSettings.AddOrUpdateValue(SettingsKey, value);
+            }
+        }
+    }
+}

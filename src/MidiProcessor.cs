@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NAudio.Midi;
+
+namespace VKApp
+{
+    public class MidiProcessor
+    {
+        public List<TextEvent> Words { get; set; }
+        public List<TempoEvent> Tempos { get; set; }
+
+        public MidiProcessor(MidiFile midiFile)
+        {
+            int ticksPerQuarter = midiFile.DeltaTicksPerQuarterNote;
+            Words = GetLyrics(midiFile);
+            Tempos = GetTempos(midiFile);
+
+            if (Tempos.Count > 1)
+            {
+                long prevTimeInTempoChange = 0;
+                long prevTimeInMicroseconds = 0;
+                long prevTempoValue = 0;
+
+                for (int i = 0; i <= Tempos.Count; i++)
+                {
+                    TempoEvent tempo = null;
+                    long timeInMicroSeconds = 0;
+
+                    if (i < Tempos.Count)
+                    {
+                        tempo = Tempos[i];
+                        timeInMicroSeconds = prevTimeInMicroseconds + ((tempo.AbsoluteTime - prevTimeInTempoChange) * prevTempoValue / ticksPerQuarter);
+                        tempo.InTime = timeInMicroSeconds;
+                    }
+                    
+                    foreach (TextEvent word in Words)
+                    {
+                        if (word.AbsoluteTime >= prevTimeInTempoChange)
+                        {
+                            if (tempo == null || word.AbsoluteTime < tempo.AbsoluteTime)
+                            {
+                                long timeInMIcroSec = prevTimeInMicroseconds + 
+                                    ((word.AbsoluteTime - prevTimeInTempoChange) * prevTempoValue / ticksPerQuarter);
+                                word.InTime = timeInMIcroSec;
+                            }
+                        }
+                    }
+
+                    if (tempo != null)
+                    {
+                        prevTimeInMicroseconds = timeInMicroSeconds;
+                        prevTimeInTempoChange = tempo.AbsoluteTime;
+                        prevTempoValue = tempo.MicrosecondsPerQuarterNote;
+                    }
+                    
+                }
+
+            }
+            else
+            {
+                int tempoValue = 500000;   // default in NAudio
+
+                if (Tempos.Count == 1)
+                {
+                    tempoValue = Tempos[0].MicrosecondsPerQuarterNote;
+                }
+
+                foreach (TextEvent word in Words)
+                {
+                    long timeInMIcroSec = word.AbsoluteTime * tempoValue / ticksPerQuarter;
+                    word.InTime = timeInMIcroSec;
+                }
+            }
+        }
+        
+
+        public static List<TextEvent> GetLines(List<TextEvent> textEvents)
+        {
+            List<TextEvent> ret = new List<TextEvent>();
+            TextEvent lineStart = null;
+            Boolean lineEnd = false;
+
+            foreach(TextEvent te in textEvents)
+            {
+                Boolean lineStr= StringIsLineStart(te.Text);
+                lineEnd = StringIsLineEnd(te.Text);
+
+                if (lineStr || lineStart == null)
+                {
+                    if (!lineEnd)
+                    {
+                        lineStart = new TextEvent();
+                        lineStart.Text = CleanLyricsString(te.Text);
+                        lineStart.InTime = te.InTime;
+                        ret.Add(lineStart);
+                    }
+                }
+                else
+                {
+                    lineStart.Text += CleanLyricsString(te.Text);
+
+                    if(lineEnd)
+                    {
+                        lineStart = null;
+                    }
+                }
+            }
+
+            return ret;
+        }
+
+        public static Boolean StringIsLineStart(String text)
+        {
+            return ((text.Contains("/") || text.Contains("\\")));
+        }
+
+        public static Boolean StringIsLineEnd(String text)
+        {
+            return ((text.Contains("\r")) || (text.Contains("\n")));
+        }
+
+        public static String CleanLyricsString(String text)
+        {
+            return text.Replace("/", "").Replace("\\", "").Replace("\r", "").Replace("\n", "");
+        }
+
+        public static List<TextEvent> GetLyrics(MidiFile midiFile)
+        {
+            List<TextEvent> result = new List<TextEvent>();
+            List<TextEvent> resultEx = new List<TextEvent>();
+
+            foreach (var track in midiFile.Events) // Track collection
+            {
+                foreach (var midiEvent in track) // MidiEvent collection
+                {
+                    if (midiEvent is TextEvent)
+                    {
+                        TextEvent te = (TextEvent)midiEvent;
+
+                        if (te.MetaEventType == MetaEventType.Marker ||
+                            te.MetaEventType == MetaEventType.TextEvent)
+                        {
+                            if (te.MetaEventType == MetaEventType.Marker)
+                            {
+                                if ((resultEx.Count == 0 || te.AbsoluteTime >= resultEx.LastOrDefault().AbsoluteTime) &&
+                                    (resultEx.Find(x => x.AbsoluteTime == te.AbsoluteTime && x.Text == te.Text)) == null)
+                                {
+                                    resultEx.Add(te);
+                                }
+                            }
+                            else
+                            {
+                                if (!te.Text.StartsWith("@"))
+                                {
+                                    if (result.Count == 0 || te.AbsoluteTime >= result.LastOrDefault().AbsoluteTime)
+                                    {
+                                        if ((result.Find(x => x.AbsoluteTime == te.AbsoluteTime && x.Text == te.Text)) == null)
+                                        {
+                                            result.Add(te);
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+            return (resultEx.Count <= 0) ? (result) : resultEx;
+        }
+
+        public static List<TempoEvent> GetTempos(MidiFile midiFile)
+        {
+            List<TempoEvent> result = new List<TempoEvent>();
+
+            foreach (var track in midiFile.Events) // Track collection
+            {
+                foreach (var midiEvent in track) // MidiEvent collection
+                {
+                    if (midiEvent is TempoEvent)
+                    {
+                        TempoEvent te = (TempoEvent)midiEvent;
+                        result.Add(te);
+                    }
+                }
+            }
+
+            return result;
+        }
+    }
+}

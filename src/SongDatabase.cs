@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SQLite;
+
+namespace VKApp
+{
+    public class SongDatabase
+    {
+        private readonly SQLiteAsyncConnection database;
+        private readonly FileService _fileSevice;
+
+        public SongDatabase()
+        {
+            _fileSevice = new FileService();
+            string databasePath = _fileSevice.GetDatabasePath("VKSongs.db3").Result;
+            database = new SQLiteAsyncConnection(databasePath, true);
+            var result = database.CreateTableAsync<Song>().Result;
+        }
+
+        //Query       
+        public Task<List<Song>> GetSongsAsync()
+        {
+            //Get all  items.
+            return database.Table<Song>().OrderBy(x => x.Title).ToListAsync();
+        }
+
+        // Save
+        public Task<int> SaveSongAsync(Song item)
+        {
+            return database.UpdateAsync(item);
+        }
+
+        // Bulk Insert
+        public Task<int> BulkInsertAsync(IEnumerable<Song> songs)
+        {
+            return database.InsertAllAsync(songs);
+        }
+
+        // Delete
+        public Task<int> DeleteAllAsync()
+        {
+            return database.ExecuteAsync("DELETE FROM Song");
+        }
+    }
+}
