@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
+using Acr.UserDialogs;
 using NAudio.Midi;
 using PCLStorage;
 using System.Windows.Input;
@@ -303,10 +304,6 @@ namespace VKApp
                 {
                     LyricsNotFound();
                 }
-                else
-                {
-                    ErrorLoadingFile();
-                }
                 OnSongLoaded();
 
             }
@@ -322,10 +319,12 @@ namespace VKApp
 
         private void LyricsNotFound()
         {
+            UserDialogs.Instance.ShowError("No lyrics found in this song.", 2000);
         }
 
         private void ErrorLoadingFile()
         {
+            UserDialogs.Instance.ShowError("Error loading the song file.", 2000);
         }
         #endregion
     }

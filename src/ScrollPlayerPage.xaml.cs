@@ -30,7 +30,7 @@ namespace VKApp
             {
                 Setters =
                 {
-                    new Setter { Property = Layout.PaddingProperty, Value = new Thickness(5, 10, 5, 10) },
+                    new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(5, 10, 5, 10) },
                     new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex("#99FFFFFF") },
                     new Setter { Property = VisualElement.IsVisibleProperty, Value = false },
                     new Setter { Property = StackLayout.OrientationProperty, Value = StackOrientation.Horizontal },

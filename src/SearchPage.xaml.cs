@@ -33,7 +33,7 @@ namespace VKApp
             }
         }
 
-        protected void Clear_Tapped(object sender, TappedEventArgs e)
+        protected void Clear_Tapped(object sender, EventArgs e)
         {
             SearchEntry.Text = string.Empty;
             viewModel.SearchCommand.Execute(null);

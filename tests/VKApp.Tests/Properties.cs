@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share App.Database and the settings: they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
