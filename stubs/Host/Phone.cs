@@ -134,19 +134,17 @@ namespace VKApp.Host
         }
 
         /// <summary>
-        /// Prints the screen once the app has settled: twice the same, or after about two seconds.
+        /// Prints the screen once the app has settled: the same for about half a second, or
+        /// after about three seconds.
         /// </summary>
         public string Settle()
         {
             var screen = Screen();
-            for (int i = 0; i < 20; i++)
+            for (int same = 0, i = 0; same < 3 && i < 20; i++)
             {
-                Thread.Sleep(100);
+                Thread.Sleep(150);
                 var next = Screen();
-                if (next == screen)
-                {
-                    break;
-                }
+                same = next == screen ? same + 1 : 0;
                 screen = next;
             }
             return screen;

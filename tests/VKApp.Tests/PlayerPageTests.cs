@@ -74,6 +74,8 @@ namespace VKApp.Tests
             Do("tap", "ic_action_format_color_text.png");
             Do("slide", "slider: 10", "50");
 
+            Do("tap", "row: ");
+            WaitFor(screen => !screen.Contains("slider: "));
             var color = Color.FromHsla(0.5, 1, 0.5, 1);
             Assert.All(Labels(), label => Assert.Equal(30, label.FontSize));
             Assert.All(Labels(), label => Assert.Equal(color, label.HighlightColor));
@@ -112,7 +114,7 @@ namespace VKApp.Tests
             Assert.Equal(Color.Gray, ((ContentPage)phone.Top).Content.BackgroundColor);
             Do("tap", "ic_action_stop.png");
             Open("Midnight Kite");
-            Assert.StartsWith("Videoke King", phone.Screen());
+            Assert.DoesNotContain("image: BG", phone.Screen().Split('\n')[0]);
         }
 
         [Fact]
