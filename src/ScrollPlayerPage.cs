@@ -27,7 +27,7 @@ namespace VKApp
             viewModel.PropertyChanged += ViewModel_PropertyChanged;
             BindingContext = viewModel;
             MessagingCenter.Subscribe<object>(this, "TappedOutsideSettings", sender => ShowSettings(null));
-            var loading = viewModel.LoadSong(song);
+            _ = viewModel.LoadSong(song);
         }
 
         /// <summary>

@@ -122,7 +122,6 @@ namespace VKApp
         {
             base.PlaySong();
             isTimerEnabled = true;
-            isStopped = false;
             Device.StartTimer(TimeSpan.FromMilliseconds(100), UpdateLyrics);
         }
 

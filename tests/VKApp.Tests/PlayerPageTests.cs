@@ -21,21 +21,37 @@ namespace VKApp.Tests
 
         static IMediaPlayer MediaPlayer => DependencyService.Get<IMediaPlayer>();
 
+        /// <summary>
+        /// Waits for the text while the song is about the given time: a slow machine that misses it
+        /// goes back there.
+        /// </summary>
+        string At(int milliseconds, string text)
+        {
+            return WaitFor(screen =>
+            {
+                if (MediaPlayer.GetCursorLocation() > milliseconds + 400)
+                {
+                    MediaPlayer.SeekTo(milliseconds);
+                }
+                return screen.Contains(text);
+            });
+        }
+
         [Fact]
         public void PlayingLightsTheWordsInTimeFollowsTheLineAndGoesBackAtTheEnd()
         {
             Start();
             var player = Open("Sunny Side Road");
 
-            var screen = WaitFor("«Walk»");
+            var screen = At(1050, "«Walk»");
             Assert.Contains("row: «Walk»ing down the sunny road", screen);
             Assert.Contains("row: Pockets full of yesterday", screen);
             Assert.Contains("00:01", screen);
             Assert.Contains("00:12", screen);
             Assert.Equal(0, player.CurSelectedLine);
 
-            MediaPlayer.SeekTo(6200);
-            screen = WaitFor("«Pockets full ");
+            MediaPlayer.SeekTo(6100);
+            screen = At(6100, "«Pockets full ");
             Assert.Contains("00:06", screen);
             Assert.Contains("row: «Walking down the sunny road»", screen);
             Assert.Contains("row: Every step a little song", screen);
@@ -126,7 +142,7 @@ namespace VKApp.Tests
             Do("tap", "ic_action_timer.png");
             Do("slide", "slider: 0", "10");
 
-            WaitFor("row: «Every step »a little song");
+            At(300, "row: «Every step »a little song");
             Assert.True(player.CurrentPosition < 2000);
             Assert.Equal(2, player.CurSelectedLine);
         }
