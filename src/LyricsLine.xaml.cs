@@ -10,7 +10,7 @@ namespace VKApp
         /// SelectedText label is drawn over this one.
         /// </summary>
         public static readonly BindableProperty TextProperty = BindableProperty.Create(
-            propertyName: "TextProperty",
+            propertyName: "Text",
             returnType: typeof(string),
             declaringType: typeof(LyricsLine),
             defaultValue: null,
@@ -27,7 +27,7 @@ namespace VKApp
         /// shows.
         /// </summary>
         public static readonly BindableProperty SelectedTextProperty = BindableProperty.Create(
-            propertyName: "TextProperty",
+            propertyName: "SelectedText",
             returnType: typeof(string),
             declaringType: typeof(LyricsLine),
             defaultValue: null,

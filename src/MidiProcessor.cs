@@ -20,7 +20,7 @@ namespace VKApp
             {
                 long prevTimeInTempoChange = 0;
                 long prevTimeInMicroseconds = 0;
-                long prevTempoValue = 0;
+                long prevTempoValue = 500000;   // default in NAudio
 
                 for (int i = 0; i <= Tempos.Count; i++)
                 {
@@ -88,12 +88,16 @@ namespace VKApp
 
                 if (lineStr || lineStart == null)
                 {
-                    if (!lineEnd)
+                    if (!lineEnd || CleanLyricsString(te.Text).Length > 0)
                     {
                         lineStart = new TextEvent();
                         lineStart.Text = CleanLyricsString(te.Text);
                         lineStart.InTime = te.InTime;
                         ret.Add(lineStart);
+                        if (lineEnd)
+                        {
+                            lineStart = null;
+                        }
                     }
                 }
                 else

@@ -234,6 +234,7 @@ namespace VKApp
 
         private async void _mediaPlayer_Completion(object sender, EventArgs e)
         {
+            _mediaPlayer.Completion -= _mediaPlayer_Completion;
             try
             {
                 PlayFinished();
@@ -269,6 +270,7 @@ namespace VKApp
                 mySong = song;
                 var input = await file.OpenAsync(PCLStorage.FileAccess.Read);
                 var mf = new MidiProcessor(new MidiFile(input, false));
+                input.Dispose();
 
                 Words = mf.Words;
                 Tempos = mf.Tempos;

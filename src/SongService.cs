@@ -41,7 +41,7 @@ namespace VKApp
             if (songs == null || songs.Count < 1)
             {
                 var songResults = GetPreloadedSongList();
-                App.Database.BulkInsertAsync(songResults.Songs);
+                App.Database.BulkInsertAsync(songResults.Songs).Wait();
                 return songResults.Songs.ToList();
             }
 
@@ -70,12 +70,19 @@ namespace VKApp
             {
                 var httpClient = new HttpClient();
                 var response = await httpClient.GetAsync(song.Link);
+                if (!response.IsSuccessStatusCode)
+                {
+                    return false;
+                }
                 Stream stream = await response.Content.ReadAsStreamAsync();
                 long fileLength = stream.Length;
 
-                Stream file = await (await fileService.CreateOrOpen(song)).OpenAsync(PCLStorage.FileAccess.ReadAndWrite);
-                await stream.CopyToAsync(file);
-                file.Dispose();
+                using (Stream file = await (await fileService.CreateOrOpen(song)).OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
+                {
+                    await stream.CopyToAsync(file);
+                }
+                response.Dispose();
+                httpClient.Dispose();
 
                 chkFile = await fileService.ReadFile(song);
                 if (chkFile == null)
@@ -86,9 +93,12 @@ namespace VKApp
                 song.IsDownloaded = true;
                 await App.Database.SaveSongAsync(song);
 
-                if ((await chkFile.OpenAsync(PCLStorage.FileAccess.Read)).Length == fileLength)
+                using (Stream check = await chkFile.OpenAsync(PCLStorage.FileAccess.Read))
                 {
-                    return true;  // all goes fine
+                    if (check.Length == fileLength)
+                    {
+                        return true;  // all goes fine
+                    }
                 }
                 return false;
             }

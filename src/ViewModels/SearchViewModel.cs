@@ -106,7 +106,7 @@ namespace VKApp.ViewModels
         {
             if (Device.OS == TargetPlatform.Android)
             {
-                Task.Run(() =>
+                Device.BeginInvokeOnMainThread(() =>
                 {
                     Search();
                 });

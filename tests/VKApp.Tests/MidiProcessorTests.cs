@@ -63,6 +63,10 @@ namespace VKApp.Tests
 
             Assert.Equal(new long[] { 500000, 1000000, 2000000, 3250000 }, midi.Words.Select(w => w.InTime));
             Assert.Equal(new long[] { 0, 1000000, 3000000 }, midi.Tempos.Select(t => t.InTime));
+
+            midi = Process(new[] { new[] { 960, 1000000 }, new[] { 1920, 250000 } }, new[] { (480L, "/a", false), (1440L, "c", false) });
+            Assert.Equal(new long[] { 500000, 2000000 }, midi.Words.Select(w => w.InTime));
+            Assert.Equal(new long[] { 1000000, 3000000 }, midi.Tempos.Select(t => t.InTime));
         }
 
         [Fact]

@@ -178,5 +178,17 @@ namespace VKApp.Tests
             WaitFor(screen => output.ToString().Contains("No lyrics found in this song."));
             Assert.Equal(1, Regex.Matches(output.ToString(), "Error loading").Count);
         }
+
+        [Fact]
+        public void ALyricsLineShowsItsTextAndSelectedTextAsTheyChange()
+        {
+            Start();
+            var line = new LyricsLine();
+
+            line.Text = "Paper sun";
+            line.SelectedText = "Paper";
+
+            Assert.Equal(new[] { "Paper sun", "Paper" }, line.Children.OfType<Label>().Select(label => label.Text));
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -62,9 +64,12 @@ namespace VKApp.Tests
         public void SearchListsTitlesStartingWithTheTextFirst()
         {
             Start();
+            var threads = new List<int>();
+            ((INotifyPropertyChanged)phone.Top.BindingContext).PropertyChanged += (sender, e) => threads.Add(Environment.CurrentManagedThreadId);
 
             Do("type", "entry:", "SUN");
             Assert.Equal(new[] { "Sunny Side Road | Marla Quill", "Harbor Lights | Sunday Lanterns", "Under a Paper Sun | Delia Voss" }, Rows(WaitFor("row: ")));
+            Assert.All(threads, thread => Assert.Equal(Environment.CurrentManagedThreadId, thread));
 
             Do("type", "entry:", "zzz");
             var screen = WaitFor("No song title or artist");
@@ -148,6 +153,17 @@ namespace VKApp.Tests
 
             WaitFor(s => output.ToString().Contains("Download Failed!"));
             Assert.Contains("row: Midnight Kite | Tessa Lark", phone.Settle());
+            Assert.False(App.Database.GetSongsAsync().Result.Single(s => s.Title == "Midnight Kite").IsDownloaded);
+
+            Serve(true);
+            var song = App.Database.GetSongsAsync().Result.Single(s => s.Title == "Midnight Kite");
+            song.Link = "http://127.0.0.1:8765/missing.kar";
+            App.Database.SaveSongAsync(song).Wait();
+            Start("");
+            Do("type", "entry:", "kite");
+            Do("tap", "Midnight Kite");
+            WaitFor(s => output.ToString().Contains("Download Failed!"));
+            Assert.False(File.Exists(Path.Combine(SongsFolder, "midnight_kite.kar")));
             Assert.False(App.Database.GetSongsAsync().Result.Single(s => s.Title == "Midnight Kite").IsDownloaded);
         }
 
