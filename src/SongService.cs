@@ -68,8 +68,8 @@ namespace VKApp
 
             try
             {
-                var httpClient = new HttpClient();
-                var response = await httpClient.GetAsync(song.Link);
+                using var httpClient = new HttpClient();
+                using var response = await httpClient.GetAsync(song.Link);
                 if (!response.IsSuccessStatusCode)
                 {
                     return false;
@@ -81,8 +81,6 @@ namespace VKApp
                 {
                     await stream.CopyToAsync(file);
                 }
-                response.Dispose();
-                httpClient.Dispose();
 
                 chkFile = await fileService.ReadFile(song);
                 if (chkFile == null)
