@@ -18,11 +18,7 @@ namespace VKApp
             // get folder
             var songFolder = await FileSystem.Current.LocalStorage.CreateFolderAsync("songs", CreationCollisionOption.OpenIfExists);
 
-            var filename = song.FileName;
-
-            var file = await songFolder.CreateFileAsync(filename, CreationCollisionOption.ReplaceExisting);
-
-            return file;
+            return await songFolder.CreateFileAsync(song.FileName, CreationCollisionOption.ReplaceExisting);
         }
 
         /// <summary>
@@ -39,16 +35,13 @@ namespace VKApp
 
             //get folder
             var songFolder = await rootFolder.GetFolderAsync("songs");
-            var folder = songFolder;
 
             //check if file exists
-            if ((await folder.CheckExistsAsync(song.FileName)) == ExistenceCheckResult.NotFound)
+            if ((await songFolder.CheckExistsAsync(song.FileName)) == ExistenceCheckResult.NotFound)
                 return null;
 
             //get file
-            var file = await folder.GetFileAsync(song.FileName);
-
-            return file;
+            return await songFolder.GetFileAsync(song.FileName);
         }
 
         public async Task<bool> FileExists(Song song)

@@ -40,9 +40,8 @@ namespace VKApp
                         {
                             if (tempo == null || word.AbsoluteTime < tempo.AbsoluteTime)
                             {
-                                long timeInMIcroSec = prevTimeInMicroseconds + 
+                                word.InTime = prevTimeInMicroseconds + 
                                     ((word.AbsoluteTime - prevTimeInTempoChange) * prevTempoValue / ticksPerQuarter);
-                                word.InTime = timeInMIcroSec;
                             }
                         }
                     }
@@ -68,8 +67,7 @@ namespace VKApp
 
                 foreach (TextEvent word in Words)
                 {
-                    long timeInMIcroSec = word.AbsoluteTime * tempoValue / ticksPerQuarter;
-                    word.InTime = timeInMIcroSec;
+                    word.InTime = word.AbsoluteTime * tempoValue / ticksPerQuarter;
                 }
             }
         }
@@ -138,10 +136,8 @@ namespace VKApp
             {
                 foreach (var midiEvent in track) // MidiEvent collection
                 {
-                    if (midiEvent is TextEvent)
+                    if (midiEvent is TextEvent te)
                     {
-                        TextEvent te = (TextEvent)midiEvent;
-
                         if (te.MetaEventType == MetaEventType.Marker ||
                             te.MetaEventType == MetaEventType.TextEvent)
                         {
@@ -182,9 +178,8 @@ namespace VKApp
             {
                 foreach (var midiEvent in track) // MidiEvent collection
                 {
-                    if (midiEvent is TempoEvent)
+                    if (midiEvent is TempoEvent te)
                     {
-                        TempoEvent te = (TempoEvent)midiEvent;
                         result.Add(te);
                     }
                 }

@@ -72,7 +72,7 @@ namespace VKApp
                 {
                     foreach (StackLayout tabStack in TabGrid.Children)
                     {
-                        ((tabStack.Children[0]) as ToggleImage).IsYes = tabStack.Equals(selectedTab);
+                        (tabStack.Children[0] as ToggleImage).IsYes = tabStack.Equals(selectedTab);
                     }
                 });
 
@@ -120,11 +120,7 @@ namespace VKApp
 
             if (index > 0)
             {
-                index = index - 1;
-
-                View view = TabGrid.Children[index];
-
-                TabLabe_Tapped(view, EventArgs.Empty);
+                TabLabe_Tapped(TabGrid.Children[index - 1], EventArgs.Empty);
             }
         }
 
@@ -134,11 +130,7 @@ namespace VKApp
 
             if (index < TabGrid.Children.Count - 1)
             {
-                index = index + 1;
-
-                View view = TabGrid.Children[index];
-
-                TabLabe_Tapped(view, EventArgs.Empty);
+                TabLabe_Tapped(TabGrid.Children[index + 1], EventArgs.Empty);
             }
         }
     }

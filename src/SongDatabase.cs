@@ -15,7 +15,7 @@ namespace VKApp
             _fileSevice = new FileService();
             string databasePath = _fileSevice.GetDatabasePath("VKSongs.db3").Result;
             database = new SQLiteAsyncConnection(databasePath, true);
-            var result = database.CreateTableAsync<Song>().Result;
+            database.CreateTableAsync<Song>().Wait();
         }
 
         //Query       

@@ -156,8 +156,7 @@ namespace VKApp.ViewModels
                 }
                 using (UserDialogs.Instance.Loading("Loading Song...", null, null, true))
                 {
-                    var result = await _service.DownloadSong(song.Entity);
-                    success = result;
+                    success = await _service.DownloadSong(song.Entity);
                     song.SetIsDownload(success);
                 }
             }
