@@ -76,35 +76,35 @@ namespace VKApp
         public static List<TextEvent> GetLines(List<TextEvent> textEvents)
         {
             List<TextEvent> ret = new List<TextEvent>();
-            TextEvent lineStart = null;
-            Boolean lineEnd = false;
+            TextEvent line = null;
+            Boolean isLineEnd = false;
 
             foreach(TextEvent te in textEvents)
             {
-                Boolean lineStr= StringIsLineStart(te.Text);
-                lineEnd = StringIsLineEnd(te.Text);
+                Boolean isLineStart= StringIsLineStart(te.Text);
+                isLineEnd = StringIsLineEnd(te.Text);
 
-                if (lineStr || lineStart == null)
+                if (isLineStart || line == null)
                 {
-                    if (!lineEnd || CleanLyricsString(te.Text).Length > 0)
+                    if (!isLineEnd || CleanLyricsString(te.Text).Length > 0)
                     {
-                        lineStart = new TextEvent();
-                        lineStart.Text = CleanLyricsString(te.Text);
-                        lineStart.InTime = te.InTime;
-                        ret.Add(lineStart);
-                        if (lineEnd)
+                        line = new TextEvent();
+                        line.Text = CleanLyricsString(te.Text);
+                        line.InTime = te.InTime;
+                        ret.Add(line);
+                        if (isLineEnd)
                         {
-                            lineStart = null;
+                            line = null;
                         }
                     }
                 }
                 else
                 {
-                    lineStart.Text += CleanLyricsString(te.Text);
+                    line.Text += CleanLyricsString(te.Text);
 
-                    if(lineEnd)
+                    if(isLineEnd)
                     {
-                        lineStart = null;
+                        line = null;
                     }
                 }
             }
@@ -130,7 +130,7 @@ namespace VKApp
         public static List<TextEvent> GetLyrics(MidiFile midiFile)
         {
             List<TextEvent> result = new List<TextEvent>();
-            List<TextEvent> resultEx = new List<TextEvent>();
+            List<TextEvent> markers = new List<TextEvent>();
 
             foreach (var track in midiFile.Events) // Track collection
             {
@@ -143,10 +143,10 @@ namespace VKApp
                         {
                             if (te.MetaEventType == MetaEventType.Marker)
                             {
-                                if ((resultEx.Count == 0 || te.AbsoluteTime >= resultEx.LastOrDefault().AbsoluteTime) &&
-                                    (resultEx.Find(x => x.AbsoluteTime == te.AbsoluteTime && x.Text == te.Text)) == null)
+                                if ((markers.Count == 0 || te.AbsoluteTime >= markers.LastOrDefault().AbsoluteTime) &&
+                                    (markers.Find(x => x.AbsoluteTime == te.AbsoluteTime && x.Text == te.Text)) == null)
                                 {
-                                    resultEx.Add(te);
+                                    markers.Add(te);
                                 }
                             }
                             else
@@ -167,7 +167,7 @@ namespace VKApp
                 }
             }
 
-            return (resultEx.Count <= 0) ? (result) : resultEx;
+            return (markers.Count <= 0) ? (result) : markers;
         }
 
         public static List<TempoEvent> GetTempos(MidiFile midiFile)

@@ -8,12 +8,12 @@ namespace VKApp
     public class SongDatabase
     {
         private readonly SQLiteAsyncConnection database;
-        private readonly FileService _fileSevice;
+        private readonly FileService _fileService;
 
         public SongDatabase()
         {
-            _fileSevice = new FileService();
-            string databasePath = _fileSevice.GetDatabasePath("VKSongs.db3").Result;
+            _fileService = new FileService();
+            string databasePath = _fileService.GetDatabasePath("VKSongs.db3").Result;
             database = new SQLiteAsyncConnection(databasePath, true);
             database.CreateTableAsync<Song>().Wait();
         }

@@ -23,7 +23,7 @@ namespace VKApp.ViewModels
 
         private Command<SongViewModel> _songSelectedCommand;
         private Command<int> _selectTabCommand;
-        private Command _searchCommad;
+        private Command _searchCommand;
 
         #region Property Bindings
         public string ListBanner
@@ -99,7 +99,7 @@ namespace VKApp.ViewModels
 
         public ICommand SearchCommand
         {
-            get { return _searchCommad; }
+            get { return _searchCommand; }
         }
 
         public void ExecuteSearchCommand()
@@ -117,7 +117,7 @@ namespace VKApp.ViewModels
             }
         }
 
-        public bool CanExecuteSearchCommad()
+        public bool CanExecuteSearchCommand()
         {
             return true;
         }
@@ -131,7 +131,7 @@ namespace VKApp.ViewModels
 
             _songSelectedCommand = new Command<SongViewModel>(ExecuteSongSelectedCommand, CanExecuteSongSelectedCommand);
             _selectTabCommand = new Command<int>(ExecuteSelectTabCommand, CanExecuteSelectTabCommand);
-            _searchCommad = new Command(ExecuteSearchCommand, CanExecuteSearchCommad);
+            _searchCommand = new Command(ExecuteSearchCommand, CanExecuteSearchCommand);
 
             LoadSongs();
         }
